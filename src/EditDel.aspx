@@ -4,7 +4,7 @@
 	<head>
 		<title>Edit or delete a booking</title>
 	</head>
-	<!-- Calendar1 is placed absolutely below what stands above it here, from the top of the page. -->
+	<!-- Where the host renders Calendar1's style, the code places it absolutely, from the top of the page, below what stands above it here. -->
 	<body style="margin-top:0">
 		<form id="Form1" method="post" runat="server">
 			<asp:Label id="lblMsg" runat="server" Visible="False"></asp:Label>
@@ -18,7 +18,7 @@
 					<td valign="top">
 						<asp:DropDownList id="ddlPlace" runat="server" Visible="False"></asp:DropDownList><br>
 						<asp:TextBox id="txtRenter" runat="server" Visible="False"></asp:TextBox>
-						<asp:RequiredFieldValidator id="RequiredFieldValidator1" runat="server" ControlToValidate="txtRenter" ErrorMessage="Enter the renter."></asp:RequiredFieldValidator><br>
+						<asp:RequiredFieldValidator id="RequiredFieldValidator1" runat="server" ControlToValidate="txtRenter" Display="Dynamic" ErrorMessage="Enter the renter."></asp:RequiredFieldValidator><br>
 						<asp:Button id="cmdEdit" runat="server" Text="Edit" Visible="False"></asp:Button>
 						<asp:Button id="cmdDel" runat="server" Text="Delete" Visible="False"></asp:Button>
 					</td>
