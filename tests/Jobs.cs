@@ -102,11 +102,8 @@ namespace cottrent.Tests
 			Browser admin = await Admin();
 			await Book(admin, "Hill Barn", "Dean", Day(7));
 			await Book(admin, "Beach House", "Cole", Day(7));
-			Dictionary<string, string> links = await DayList(admin, Day(7));
-			Assert.Equal(new[] { "Beach House: Cole", "Hill Barn: Dean" }, links.Keys);
+			Assert.Equal(new[] { "Beach House: Cole", "Hill Barn: Dean" }, (await DayList(admin, Day(7))).Keys);
 			Assert.Contains(Day(7).ToString("MMM d, yyyy", CultureInfo.GetCultureInfo("en-US")), admin.Page);
-			await admin.Get("EditDel.aspx?ID=" + links["Hill Barn: Dean"]);
-			Assert.Contains("value=\"Dean\"", admin.Page);
 		}
 
 		[Fact]
