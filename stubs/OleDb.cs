@@ -75,18 +75,13 @@ namespace System.Data.OleDb
 
 	public class OleDbCommand
 	{
-		/// <summary>
-		/// How dates are stored, so that stored values and date literals compare as text.
-		/// </summary>
-		const string DateFormat = "yyyy-MM-dd HH:mm:ss";
-
 		string sql;
 		OleDbConnection connection;
 
 		public OleDbCommand(string commandText, OleDbConnection connection)
 		{
 			// Access writes date literals as #M/d/yyyy#, US order whatever the server's culture.
-			sql = Regex.Replace(commandText, "#([^#]*)#", m => "'" + DateTime.Parse(m.Groups[1].Value, CultureInfo.InvariantCulture).ToString(DateFormat, CultureInfo.InvariantCulture) + "'");
+			sql = Regex.Replace(commandText, "#([^#]*)#", m => "'" + Stored(DateTime.Parse(m.Groups[1].Value, CultureInfo.InvariantCulture)) + "'");
 			sql = Regex.Replace(sql, @"DELETE\s+\*\s+FROM", "DELETE FROM", RegexOptions.IgnoreCase);
 			this.connection = connection;
 			Parameters = new OleDbParameterCollection();
@@ -111,10 +106,18 @@ namespace System.Data.OleDb
 			SqliteCommand command = new SqliteCommand(sql, connection.sqlite);
 			foreach (OleDbParameter parameter in Parameters.list)
 			{
-				object value = parameter.Value is DateTime ? ((DateTime)parameter.Value).ToString(DateFormat, CultureInfo.InvariantCulture) : parameter.Value;
+				object value = parameter.Value is DateTime ? Stored((DateTime)parameter.Value) : parameter.Value;
 				command.Parameters.Add(new SqliteParameter { Value = value });
 			}
 			return command;
+		}
+
+		/// <summary>
+		/// How dates are stored, so that stored values and date literals compare as text.
+		/// </summary>
+		static string Stored(DateTime date)
+		{
+			return date.ToString("yyyy-MM-dd HH:mm:ss", CultureInfo.InvariantCulture);
 		}
 	}
 

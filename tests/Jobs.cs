@@ -63,7 +63,7 @@ namespace cottrent.Tests
 
 			Browser visitor = new Browser();
 			Assert.Contains(Month(DateTime.Today), await visitor.Get(""));
-			string page = await visitor.Post("__EVENTTARGET", "Calendar1", "__EVENTARGUMENT", "V" + Browser.Days(NextMonth));
+			string page = await visitor.ShowMonth("Calendar1", NextMonth);
 			Assert.Contains(Month(NextMonth), page);
 			Assert.Contains(">3</a><span style='font-family:Arial; font-weight:bold;'><font color='#0000FF'><br>BH: </font>"
 				+ "<font color='#FF0000'><br>RC: </font><font color='#DA70D6'><br>LC: Ames</font><font color='#228B22'><br>HB: </font></span>", page);
@@ -133,7 +133,7 @@ namespace cottrent.Tests
 			Assert.Equal("Record deleted.", admin.Message());
 			Assert.Empty(await DayList(admin, Day(12)));
 			await admin.Get("dayrental.aspx");
-			Assert.DoesNotContain("Fox", await admin.Post("__EVENTTARGET", "Calendar1", "__EVENTARGUMENT", "V" + Browser.Days(NextMonth)));
+			Assert.DoesNotContain("Fox", await admin.ShowMonth("Calendar1", NextMonth));
 		}
 
 		[Fact]

@@ -90,8 +90,16 @@ namespace cottrent.Tests
 		public async Task<string> Click(string calendar, DateTime day)
 		{
 			if (!Page.Contains("__doPostBack('" + calendar + "','" + Days(day) + "')"))
-				await Post("__EVENTTARGET", calendar, "__EVENTARGUMENT", "V" + Days(new DateTime(day.Year, day.Month, 1)));
+				await ShowMonth(calendar, day);
 			return await Post("__EVENTTARGET", calendar, "__EVENTARGUMENT", Days(day));
+		}
+
+		/// <summary>
+		/// Follows a calendar's link to the month of this day.
+		/// </summary>
+		public async Task<string> ShowMonth(string calendar, DateTime day)
+		{
+			return await Post("__EVENTTARGET", calendar, "__EVENTARGUMENT", "V" + Days(new DateTime(day.Year, day.Month, 1)));
 		}
 
 		public async Task<string> SignOn(string password = "cottage")
