@@ -133,6 +133,7 @@ namespace cottrent
 				catch
 				{
 					conn.Close();
+					lblMsg.Text = "Record not added.";
 				}
 			}
 
@@ -143,8 +144,8 @@ namespace cottrent
 		
 		/// <summary>
 		/// Reads every booking and returns false if any row has this date and place. It also sets
-		/// lblMsg, including "Record added." before the insert runs. If the read throws, flag stays
-		/// true.
+		/// lblMsg, including "Record added." before the insert runs. If the read throws, it returns
+		/// false, as the day could not be checked.
 		/// </summary>
 		private bool IsAvailable(DateTime date, long place)
 		{
@@ -183,6 +184,8 @@ namespace cottrent
 			catch
 			{
 				conn.Close();
+				lblMsg.Text = "Bookings could not be read. Record not added.";
+				return false;
 			}
 
 			if (!flag)

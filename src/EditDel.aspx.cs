@@ -9,6 +9,7 @@ using System.Web.UI.WebControls;
 using System.Web.UI.HtmlControls;
 using System.Data.OleDb;
 using System.Text;
+using System.Globalization;
 
 namespace cottrent
 {
@@ -99,7 +100,7 @@ namespace cottrent
 
 						i_counter ++;					
 					}
-					// DisplayLast reads this count to know how many place lines a cell needs.
+					// Set only on first load, so DisplayLast counts rentalHeaders instead.
 					Session["numRentals"] = i_counter;
                 
 					dr.Close();
@@ -122,9 +123,9 @@ namespace cottrent
 			// int.Parse runs outside the try block.
 			if (Request.QueryString["ID"] != null)			
 			{
-				// cmdEdit_Click and cmdDel_Click read the booking ID from session, not from the
-				// query string.
-				Session["querystrID"] = int.Parse(Request.QueryString["ID"]);
+				// cmdEdit_Click and cmdDel_Click read the booking ID from this page's view state, so a
+				// booking opened in another window does not take its place.
+				ViewState["querystrID"] = int.Parse(Request.QueryString["ID"]);
 
 				Calendar1.Attributes.Add("style", " POSITION: absolute; TOP: 224px");
 		
@@ -141,7 +142,7 @@ namespace cottrent
 				{
 					conn.Open();
 
-					string selectSQL = "SELECT tbl_events.ID, [date], cust, place_ID, dsplOrder FROM tbl_events INNER JOIN tbl_place ON tbl_events.place_ID = tbl_place.ID WHERE tbl_events.ID = " + Session["querystrID"];
+					string selectSQL = "SELECT tbl_events.ID, [date], cust, place_ID, dsplOrder FROM tbl_events INNER JOIN tbl_place ON tbl_events.place_ID = tbl_place.ID WHERE tbl_events.ID = " + ViewState["querystrID"];
 
 					cmd = new OleDbCommand(selectSQL, conn);
 					dr = cmd.ExecuteReader();
@@ -171,10 +172,10 @@ namespace cottrent
 
 		private void GetDBItems()
 		{
-			// The window is 81 days centred on SelectedDate. The dates are written in the server's
-			// short date format inside Access # literals, so that format must be one Access reads.
-			string strFirstDateVisible = "#" + Calendar1.SelectedDate.AddDays(-40).ToShortDateString() + "#" ;
-			string strLastDateVisible = "#" + Calendar1.SelectedDate.AddDays(40).ToShortDateString() + "#" ;  
+			// The window is 81 days centred on SelectedDate. The dates are written month first inside
+			// Access # literals, the order Access reads whatever the server's culture.
+			string strFirstDateVisible = "#" + Calendar1.SelectedDate.AddDays(-40).ToString("M/d/yyyy", CultureInfo.InvariantCulture) + "#" ;
+			string strLastDateVisible = "#" + Calendar1.SelectedDate.AddDays(40).ToString("M/d/yyyy", CultureInfo.InvariantCulture) + "#" ;  
 
 			// The ORDER BY is needed because DayRender and Display assume a day's bookings arrive
 			// in rising dsplOrder.
@@ -316,7 +317,7 @@ namespace cottrent
 			if(pass1) //there is at least one record for the day
 			{
 				// Adds headers for the places after the last booking so every place line appears.
-				// E.g. numRentals 5 and last dsplOrder 3 gives indexes 3 and 4.
+				// E.g. 5 headers and last dsplOrder 3 gives indexes 3 and 4.
 				DisplayLast(sequence, (int) placeDisplayOrder[placeDisplayOrder.Count-1]); 
 				temp.Append("</font>");
 				temp.Append("</span>");
@@ -405,7 +406,7 @@ namespace cottrent
 
 		private void DisplayLast(int sq, int pl)
 		{
-			int dsplPlace = (int) Session["numRentals"] - pl;
+			int dsplPlace = rentalHeaders.Count - pl;
 			for (int j=0; j< dsplPlace; j++)
 			{
 				string textColor = GetTextColor(pl+j);	
@@ -420,7 +421,7 @@ namespace cottrent
 			string tempText = "";
 			lblMsg.Text = "";
 
-			string rentalDate = "#" + Calendar1.SelectedDate.ToShortDateString() + "#";
+			string rentalDate = "#" + Calendar1.SelectedDate.ToString("M/d/yyyy", CultureInfo.InvariantCulture) + "#";
 			
 			string selectSQL = "SELECT tbl_events.ID, tbl_events.date, tbl_events.cust, tbl_place.place FROM tbl_events INNER JOIN tbl_place ON tbl_events.place_ID = tbl_place.ID WHERE [date] = " + rentalDate + " ORDER BY tbl_place.ID";
 
@@ -448,13 +449,12 @@ namespace cottrent
 					daydetail_render.InnerHtml = tempText;
 					selectedday.InnerHtml = Calendar1.SelectedDate.ToString("MMM d, yyyy");				
 
-					dr.Close();
-					conn.Close();
-
 					// Moves the calendar below the day list, e.g. 3 bookings gives TOP 8em.
 					Calendar1.Attributes.Add("style", calendarPos(numlines));	
 
 				}
+				dr.Close();
+				conn.Close();
 			}
 			catch
 			{
@@ -476,9 +476,10 @@ namespace cottrent
 			try
 			{
 				// Checks only myCollection, which covers bookings within 40 days of
-				// Calendar1.SelectedDate. The booking being edited is skipped, so saving it
-				// unchanged passes.
-				if (IsAvailable(EditCalendar.SelectedDate, plceID, (int)Session["querystrID"]))
+				// Calendar1.SelectedDate, so that is moved to the new date first. The booking being
+				// edited is skipped, so saving it unchanged passes.
+				Calendar1.SelectedDate=EditCalendar.SelectedDate;
+				if (IsAvailable(EditCalendar.SelectedDate, plceID, (int)ViewState["querystrID"]))
 				{
 					conn.Open();
 
@@ -487,7 +488,7 @@ namespace cottrent
 					cmd.Parameters.Add("date", OleDbType.Date).Value = EditCalendar.SelectedDate;
 					cmd.Parameters.Add("cust", OleDbType.VarWChar).Value = txtRenter.Text;
 					cmd.Parameters.Add("place_ID", OleDbType.Integer).Value = plceID;
-					cmd.Parameters.Add("ID", OleDbType.Integer).Value = Session["querystrID"];
+					cmd.Parameters.Add("ID", OleDbType.Integer).Value = ViewState["querystrID"];
 					cmd.ExecuteNonQuery();
 
 					conn.Close();
@@ -556,7 +557,7 @@ namespace cottrent
 			conn = new OleDbConnection();
 			conn.ConnectionString = strConn;
 
-			string  deleteSQL  = "DELETE * FROM tbl_events WHERE ID = " +Session["querystrID"];
+			string  deleteSQL  = "DELETE * FROM tbl_events WHERE ID = " +ViewState["querystrID"];
 
 			try
 			{							

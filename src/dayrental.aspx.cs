@@ -8,6 +8,7 @@ using System.Web.UI.WebControls;
 using System.Web.UI.HtmlControls;
 using System.Data.OleDb;
 using System.Text;  //required for string builder
+using System.Globalization;
 
 namespace cottrent
 {
@@ -67,8 +68,8 @@ namespace cottrent
 						i_counter ++;
 					}
 
-					// Set only on first load, so later postbacks rely on this session value for
-					// DisplayLast.
+					// Set only on first load, so DisplayLast counts rentalHeaders instead, which
+					// every request that draws bookings reloads.
 					Session["numRentals"] = i_counter;
 
 					dr.Close();
@@ -124,7 +125,7 @@ namespace cottrent
 			
 			if(pass1) //there is at least one record for the day
 			{
-				// Fills in the places after the last booking, e.g. numRentals 5 and last dsplOrder
+				// Fills in the places after the last booking, e.g. 5 headers and last dsplOrder
 				// 3 adds indexes 3 and 4.
 				DisplayLast(sequence, (int) placeDisplayOrder[placeDisplayOrder.Count-1]); 
 				temp.Append("</font>");
@@ -208,8 +209,8 @@ namespace cottrent
 
 		private void DisplayLast(int sq, int pl)
 		{
-			// E.g. numRentals 5 and pl 3 gives 2 trailing headers.
-			int dsplPlace = (int) Session["numRentals"] - pl;
+			// E.g. 5 headers and pl 3 gives 2 trailing headers.
+			int dsplPlace = rentalHeaders.Count - pl;
 			for (int j=0; j< dsplPlace; j++)
 			{
 				string textColor = GetTextColor(pl+j);	
@@ -219,10 +220,10 @@ namespace cottrent
 		}
 		private void GetDBItems()
 		{
-			// An 81-day window centred on SelectedDate, with dates in the server's short date
-			// format inside Access # literals.
-			string strFirstDateVisible = "#" + Calendar1.SelectedDate.AddDays(-40).ToShortDateString() + "#" ;
-			string strLastDateVisible = "#" + Calendar1.SelectedDate.AddDays(40).ToShortDateString() + "#" ;  
+			// An 81-day window centred on SelectedDate, with dates inside Access # literals, which
+			// read month first whatever the server's culture.
+			string strFirstDateVisible = "#" + Calendar1.SelectedDate.AddDays(-40).ToString("M/d/yyyy", CultureInfo.InvariantCulture) + "#" ;
+			string strLastDateVisible = "#" + Calendar1.SelectedDate.AddDays(40).ToString("M/d/yyyy", CultureInfo.InvariantCulture) + "#" ;  
 
 			// DayRender and Display depend on rows arriving by date and then by rising dsplOrder.
 			string selectSQL = "SELECT tbl_events.ID, tbl_events.date, tbl_events.cust, tbl_events.place_ID, tbl_place.dsplOrder " +
@@ -231,6 +232,8 @@ namespace cottrent
 				" AND ((tbl_place.dsplOrder) Is Not Null)) ORDER BY tbl_events.date, tbl_place.dsplOrder;";
 			
 			conn = new OleDbConnection(strConn);
+			// Made before the read, so that a failed read leaves a month without bookings, not null.
+			myCollection = new ArrayList();
 
 			try
 			{
@@ -238,8 +241,6 @@ namespace cottrent
 
 				cmd = new OleDbCommand(selectSQL, conn);
 				dr = cmd.ExecuteReader();
-
-				myCollection = new ArrayList();
 
 				MyDates aDay;
 				while(dr.Read())

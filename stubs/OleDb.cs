@@ -91,14 +91,20 @@ namespace System.Data.OleDb
 
 		public OleDbParameterCollection Parameters { get; private set; }
 
+		/// <summary>
+		/// SQLite's statement is released when the reader closes, so that closing the connection
+		/// then closes the file, as with Jet.
+		/// </summary>
 		public OleDbDataReader ExecuteReader()
 		{
-			return new OleDbDataReader(Prepare().ExecuteReader());
+			using (SqliteCommand command = Prepare())
+				return new OleDbDataReader(command.ExecuteReader());
 		}
 
 		public int ExecuteNonQuery()
 		{
-			return Prepare().ExecuteNonQuery();
+			using (SqliteCommand command = Prepare())
+				return command.ExecuteNonQuery();
 		}
 
 		SqliteCommand Prepare()

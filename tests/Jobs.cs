@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Globalization;
+using System.IO;
 using System.Text.RegularExpressions;
 using System.Threading.Tasks;
 using Xunit;
@@ -14,6 +15,12 @@ namespace cottrent.Tests
 	public class Jobs : IClassFixture<Site>
 	{
 		static readonly DateTime NextMonth = new DateTime(DateTime.Today.Year, DateTime.Today.Month, 1).AddMonths(1);
+		readonly Site site;
+
+		public Jobs(Site site)
+		{
+			this.site = site;
+		}
 
 		static DateTime Day(int day)
 		{
@@ -62,11 +69,26 @@ namespace cottrent.Tests
 			Assert.Equal("Record added.", await Book(await Admin(), "Lake Cabin", "Ames", Day(3)));
 
 			Browser visitor = new Browser();
-			Assert.Contains(Month(DateTime.Today), await visitor.Get(""));
+			string today = await visitor.Get("");
+			Assert.Contains(Month(DateTime.Today), today);
 			string page = await visitor.ShowMonth("Calendar1", NextMonth);
 			Assert.Contains(Month(NextMonth), page);
-			Assert.Contains(">3</a><span style='font-family:Arial; font-weight:bold;'><font color='#0000FF'><br>BH: </font>"
-				+ "<font color='#FF0000'><br>RC: </font><font color='#DA70D6'><br>LC: Ames</font><font color='#228B22'><br>HB: </font></span>", page);
+			string ames = ">3</a><span style='font-family:Arial; font-weight:bold;'><font color='#0000FF'><br>BH: </font>"
+				+ "<font color='#FF0000'><br>RC: </font><font color='#DA70D6'><br>LC: Ames</font><font color='#228B22'><br>HB: </font></span>";
+			Assert.Contains(ames, page);
+
+			// The same page posted back once its session has ended, then while the database can't be read.
+			Browser later = new Browser { Page = today, Address = visitor.Address };
+			Assert.Contains(ames, await later.ShowMonth("Calendar1", NextMonth));
+			File.Move(site.Database, site.Database + ".away");
+			try
+			{
+				Assert.Contains(Month(NextMonth.AddMonths(1)), await later.ShowMonth("Calendar1", NextMonth.AddMonths(1)));
+			}
+			finally
+			{
+				File.Move(site.Database + ".away", site.Database);
+			}
 		}
 
 		[Fact]
@@ -104,6 +126,8 @@ namespace cottrent.Tests
 			await Book(admin, "Beach House", "Cole", Day(7));
 			Assert.Equal(new[] { "Beach House: Cole", "Hill Barn: Dean" }, (await DayList(admin, Day(7))).Keys);
 			Assert.Contains(Day(7).ToString("MMM d, yyyy", CultureInfo.GetCultureInfo("en-US")), admin.Page);
+			Assert.Empty(await DayList(admin, Day(8)));
+			Assert.Equal(0, site.OpenHandles());
 		}
 
 		[Fact]
@@ -128,10 +152,18 @@ namespace cottrent.Tests
 		{
 			Browser admin = await Admin();
 			await Book(admin, "Lake Cabin", "Fox", Day(12));
-			await admin.Get("EditDel.aspx?ID=" + (await DayList(admin, Day(12)))["Lake Cabin: Fox"]);
+			await Book(admin, "Lake Cabin", "Gale", Day(13));
+			string gale = "EditDel.aspx?ID=" + (await DayList(admin, Day(13)))["Lake Cabin: Gale"];
+			string fox = await admin.Get("EditDel.aspx?ID=" + (await DayList(admin, Day(12)))["Lake Cabin: Fox"]);
+			string foxAddress = admin.Address;
+			// Another booking opened in a second tab before Delete is pressed in the first.
+			await admin.Get(gale);
+			admin.Page = fox;
+			admin.Address = foxAddress;
 			await admin.Post("cmdDel", "Delete");
 			Assert.Equal("Record deleted.", admin.Message());
 			Assert.Empty(await DayList(admin, Day(12)));
+			Assert.Equal(new[] { "Lake Cabin: Gale" }, (await DayList(admin, Day(13))).Keys);
 			await admin.Get("dayrental.aspx");
 			Assert.DoesNotContain("Fox", await admin.ShowMonth("Calendar1", NextMonth));
 		}
@@ -158,6 +190,14 @@ namespace cottrent.Tests
 
 			await admin.Get(jay);
 			await admin.Click("EditCalendar", Day(16));
+			await admin.Post("ddlPlace", "Beach House", "txtRenter", "Jay", "cmdEdit", "Edit");
+			Assert.Equal("This date and cottage is already booked.", admin.Message());
+			Assert.Equal(new[] { "Rose Cottage: Jay" }, (await DayList(admin, Day(17))).Keys);
+
+			// A booking more than 40 days from the one being edited.
+			await Book(admin, "Beach House", "Kemp", Day(17).AddDays(41));
+			await admin.Get(jay);
+			await admin.Click("EditCalendar", Day(17).AddDays(41));
 			await admin.Post("ddlPlace", "Beach House", "txtRenter", "Jay", "cmdEdit", "Edit");
 			Assert.Equal("This date and cottage is already booked.", admin.Message());
 			Assert.Equal(new[] { "Rose Cottage: Jay" }, (await DayList(admin, Day(17))).Keys);

@@ -39,12 +39,37 @@ namespace cottrent.Tests
 				{
 					try
 					{
-						if (client.GetAsync(Url + "dayrental.aspx").Result.IsSuccessStatusCode)
-							break;
+						client.GetAsync(Url + "dayrental.aspx").Result.EnsureSuccessStatusCode();
+						break;
 					}
-					catch (AggregateException) when (DateTime.Now < end) {}
+					catch (Exception) when (DateTime.Now < end) {}
 				}
 			}
+		}
+
+		/// <summary>
+		/// The site's database file.
+		/// </summary>
+		public string Database
+		{
+			get { return Path.Combine(root, "App_Data", "cottrent.mdb"); }
+		}
+
+		/// <summary>
+		/// How many files are open on the database, in every process.
+		/// </summary>
+		public int OpenHandles()
+		{
+			int count = 0;
+			foreach (string process in Directory.GetDirectories("/proc"))
+				try
+				{
+					foreach (string fd in Directory.GetFiles(Path.Combine(process, "fd")))
+						if (new FileInfo(fd).LinkTarget == Database)
+							count++;
+				}
+				catch (Exception e) when (e is IOException || e is UnauthorizedAccessException) {}
+			return count;
 		}
 
 		public void Dispose()
@@ -95,11 +120,18 @@ namespace cottrent.Tests
 		}
 
 		/// <summary>
-		/// Follows a calendar's link to the month of this day.
+		/// Follows a calendar's links to the month of this day, a later month than it shows: the
+		/// server takes only the months that the page links to, the one before and the one after.
 		/// </summary>
 		public async Task<string> ShowMonth(string calendar, DateTime day)
 		{
-			return await Post("__EVENTTARGET", calendar, "__EVENTARGUMENT", "V" + Days(new DateTime(day.Year, day.Month, 1)));
+			string month = "V" + Days(new DateTime(day.Year, day.Month, 1));
+			while (!Page.Contains("__doPostBack('" + calendar + "','" + month + "')"))
+			{
+				MatchCollection links = Regex.Matches(Page, "__doPostBack\\('" + calendar + "','(V\\d+)'\\)");
+				await Post("__EVENTTARGET", calendar, "__EVENTARGUMENT", links[links.Count - 1].Groups[1].Value);
+			}
+			return await Post("__EVENTTARGET", calendar, "__EVENTARGUMENT", month);
 		}
 
 		public async Task<string> SignOn(string password = "cottage")
