@@ -169,7 +169,7 @@ namespace cottrent
 				{
 					// Exact DateTime equality, so a stored time of day other than midnight will
 					// not match a calendar date.
-					if (((DateTime)dr.GetDateTime(0) == date)
+					if ((dr.GetDateTime(0) == date)
 						&&(dr["place_ID"].ToString() == place.ToString()))
 					{
 						flag = false;

@@ -147,7 +147,7 @@ namespace cottrent
 					cmd = new OleDbCommand(selectSQL, conn);
 					dr = cmd.ExecuteReader();
 					dr.Read();
-					txtRenter.Text =(string) dr["cust"].ToString();
+					txtRenter.Text =dr["cust"].ToString();
 					// Assumes dsplOrder runs 1..n in ddlPlace order, e.g. dsplOrder 3 selects the
 					// third item.
 					ddlPlace.SelectedIndex = (int) dr["dsplOrder"] -1 ;
@@ -200,7 +200,7 @@ namespace cottrent
 				{
 					aDay._ID=(int)dr["ID"];
 					aDay._date = (DateTime) dr["date"];
-					aDay._renter = (string) dr["cust"].ToString();
+					aDay._renter = dr["cust"].ToString();
 					aDay._place = (int) dr["place_ID"];
 					aDay._dsplOdr = (int) dr["dsplOrder"];
 

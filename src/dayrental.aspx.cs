@@ -246,7 +246,7 @@ namespace cottrent
 				while(dr.Read())
 				{
 					aDay._date = (DateTime) dr["date"];
-					aDay._renter = (string) dr["cust"].ToString();
+					aDay._renter = dr["cust"].ToString();
 					aDay._place = (int) dr["place_ID"];
 					aDay._dsplOdr = (int) dr["dsplOrder"];
 
