@@ -102,16 +102,12 @@ namespace cottrent
 		{
 			if (Page.IsValid)
 			{
-			DateTime rqstDt = Calendar1.SelectedDate;
-
 			// Takes the ID at the selected position, which relies on both place queries returning
 			// rows in the same order.
 			int plceID=  (int)listofplace_ID[lstPlace.SelectedIndex];
-				
-			string cust=  TextBox1.Text;
 
 			//if place~date is available, then add the event.
-			if (IsAvailable(rqstDt,plceID))
+			if (IsAvailable(Calendar1.SelectedDate,plceID))
 			{
 				string insertSQL   = "INSERT INTO tbl_events([date], cust, place_ID) VALUES (?, ?, ?)";
 
@@ -124,7 +120,7 @@ namespace cottrent
 					// OleDb binds parameters by position, so the Add calls must follow the order
 					// of the ? marks in insertSQL.
 					cmd.Parameters.Add("date", OleDbType.Date).Value = Calendar1.SelectedDate;
-					cmd.Parameters.Add("cust", OleDbType.VarWChar).Value = cust;
+					cmd.Parameters.Add("cust", OleDbType.VarWChar).Value = TextBox1.Text;
 					cmd.Parameters.Add("place_ID", OleDbType.Integer).Value = plceID;
 					cmd.ExecuteNonQuery();
 
