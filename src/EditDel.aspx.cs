@@ -594,9 +594,9 @@ namespace cottrent
 
 		private string calendarPos(int numlines)
 			{
-				int pix = EditPgXtraTopMargin + (lineHeight * numlines);
+				int topEm = EditPgXtraTopMargin + (lineHeight * numlines);
 		
-				return " POSITION: absolute; TOP: " + pix.ToString() + "em";
+				return " POSITION: absolute; TOP: " + topEm.ToString() + "em";
 			}
 
 		private void Calendar1_VisibleMonthChanged(object sender, System.Web.UI.WebControls.MonthChangedEventArgs e)
